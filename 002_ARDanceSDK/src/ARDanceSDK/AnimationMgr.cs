@@ -157,8 +157,8 @@ namespace ARDanceSDK
                 SetMark(BonesArrayToWorld[i],is3DValue[i], i);
             }
             // A joint that is invalid now but was valid last frame reuses last frame's position
-            // and counts as valid. It fills only one frame, because a joint that is invalid twice
-            // in a row has lastTrueDate false.
+            // and stays marked invalid. It fills only one frame, because a joint that is invalid
+            // twice in a row has lastTrueDate false.
             if (!first)
                 for (int i = 0; i < BonesArrayToWorld.Count; i++)
                 {
@@ -166,7 +166,6 @@ namespace ARDanceSDK
                     if (!trueDate[i] && lastTrueDate[i]) 
                     {
                         BonesArrayToWorld[i] = LastBonesArrayToWorld[i];
-                        trueDate[i] = true;
                     }
                 }
             first = false;
