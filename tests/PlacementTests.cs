@@ -67,7 +67,7 @@ public class PlacementTests
     }
 
     [Fact]
-    public void WithoutAHandlerTheRightCursorStaysAndClosingHidesBoth()
+    public void WithoutAHandlerTheRightCursorStaysAndClosingHidesBothUntilOnEnable()
     {
         ARCursorController.onAnimComplete = null;
         ARCursorController cursor = Program.LayOutCursor();
@@ -77,6 +77,8 @@ public class PlacementTests
         ARCursorController.open = false;
         Assert.Equal("none", Step(cursor, true, Plane));
         Assert.Equal("none", Step(cursor, false, Plane));
+        cursor.gameObject.SendMessage("OnEnable");
+        Assert.Equal("wrong", Step(cursor, false, Plane));
     }
 
     [Fact]
