@@ -129,10 +129,13 @@ public static class Program
             if (cursor.detectPlane)
                 cursor.pose = new Pose { position = new Vector3(n[1], n[2], n[3]), rotation = Quaternion.identity };
             cursor.gameObject.SendMessage("Update");
-            string shown = cursor.rightCus.gameObject.activeSelf ? "right" : cursor.wrongCus.gameObject.activeSelf ? "wrong" : "none";
-            Console.WriteLine("frame " + ++frame + " " + shown + " " + (cursor.rightAnim.lastPlayed ?? "-"));
+            Console.WriteLine("frame " + ++frame + " " + Shown(cursor) + " " + (cursor.rightAnim.lastPlayed ?? "-"));
         }
     }
+
+    /// <summary>Which cursor shows: right, wrong or none.</summary>
+    public static string Shown(ARCursorController cursor) =>
+        cursor.rightCus.gameObject.activeSelf ? "right" : cursor.wrongCus.gameObject.activeSelf ? "wrong" : "none";
 
     /// <summary>A root scaled by scale, holding a skinned body with its BoundingBox, and the cube that the box fits.</summary>
     public static BoundingBox LayOutBounds(float scale, Vector3[] vertices)

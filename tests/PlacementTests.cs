@@ -11,7 +11,7 @@ public class PlacementTests
         cursor.detectPlane = detectPlane;
         cursor.pose = new Pose { position = position, rotation = Quaternion.identity };
         cursor.gameObject.SendMessage("Update");
-        return cursor.rightCus.gameObject.activeSelf ? "right" : cursor.wrongCus.gameObject.activeSelf ? "wrong" : "none";
+        return Program.Shown(cursor);
     }
 
     // Steps on the plane until the handler has run, and gives the number of still frames that took.
