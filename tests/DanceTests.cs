@@ -47,9 +47,9 @@ public class DanceTests
         List<Vector3> At(float x) => new List<Vector3> { new Vector3(x, 2 * x, -x) };
         for (int i = 1; i <= 4; i++)
             Assert.Equal(At(i * i), LineDataControl.LineSmoothControl(At(i * i)));
-        // (3 x0 + 2 x1 + x2 - x4) / 5 over the held frames, oldest first: x 1, 4, 9, 16, 25, then 4 to 36.
-        Assert.Equal(new Vector3(-1, -2, 1), LineDataControl.LineSmoothControl(At(25))[0]);
-        Assert.Equal(new Vector3(2, 4, -2), LineDataControl.LineSmoothControl(At(36))[0]);
+        // (3 x4 + 2 x3 + x2 - x0) / 5 over the held frames, oldest first: x 1, 4, 9, 16, 25, then 4 to 36.
+        Assert.Equal(At(23), LineDataControl.LineSmoothControl(At(25)));
+        Assert.Equal(At(34), LineDataControl.LineSmoothControl(At(36)));
         history.Clear();
     }
 
@@ -76,8 +76,8 @@ public class DanceTests
             return Bone(model, "Pelvis").position.x;
         }
         float raw = JumpedPelvisX(false);
-        // The five-point value of four frames at x 1 and one at x 2: (6 * 1 - 2) / 5.
-        Assert.Equal(0.8f, raw, 3);
+        // The five-point value of four frames at x 1 and one at x 2: (3 * 2 + 2 * 1 + 1 - 1) / 5.
+        Assert.Equal(1.6f, raw, 3);
         Assert.NotEqual(raw, JumpedPelvisX(true), 2);
     }
 
@@ -165,8 +165,8 @@ public class DanceTests
         float android = JumpedPelvisX(RuntimePlatform.Android);
         AnimationMgr.SetWeightIndex(2);
         float other = JumpedPelvisX(RuntimePlatform.LinuxPlayer);
-        // The smoothed jump (6 * 1 - 2) / 5 = 0.8, weighed against the held 1: (0.8 + (w - 1) * 1) / w.
-        Assert.Equal(2.8f / 3, android, 3);
-        Assert.Equal(0.9f, other, 3);
+        // The smoothed jump (3 * 2 + 2 * 1 + 1 - 1) / 5 = 1.6, weighed against the held 1: (1.6 + (w - 1) * 1) / w.
+        Assert.Equal(1.2f, android, 3);
+        Assert.Equal(1.3f, other, 3);
     }
 }

@@ -105,7 +105,7 @@ namespace ARDanceSDK
         /// 五点滤波
         /// </summary>
         /// <param name="dataIn">滤波前的数据数组</param>
-        /// <returns>滤波后的第一个点</returns>
+        /// <returns>滤波后的最后一个点</returns>
         /// <remarks>
         /// 平滑公式。兼顾除自身以外剩余四点进行平均运算，
         /// 在三角分窗函数的基础上增加了左右点个数一样的设置，
@@ -150,7 +150,7 @@ namespace ARDanceSDK
                 dataOut[n - 1] = (3 * dataIn[n - 1] + 2 * dataIn[n - 2] + dataIn[n - 3] - dataIn[n - 5]) / 5;
             }
 
-            return dataOut[0];
+            return dataOut[n - 1];
         }
 
 
@@ -269,9 +269,8 @@ namespace ARDanceSDK
                     + 6 * dataIn[n - 4] - 5 * dataIn[n - 5]) / 35);
                 dataOut[n - 1] = (Vector3)((31 * dataIn[n - 1] + 9 * dataIn[n - 2] - 3 * dataIn[n - 3]
                     - 5 * dataIn[n - 4] + 3 * dataIn[n - 5]) / 35);
+                Debug.Log(dataOut[0] + "   " + dataOut[1] + "   " + dataOut[2] + "   " + dataOut[3] + "    " + dataOut[4]);
             }
-            // Logs five elements, so any input shorter than 5 throws here.
-            Debug.Log(dataOut[0] + "   " + dataOut[1] + "   " + dataOut[2] + "   " + dataOut[3] + "    " + dataOut[4]);
 
             return dataOut;
         }
