@@ -2,13 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-namespace ARDanceSDK0102
-{
-    public class SdkVersionMarker
-    {
-    }
-}
-
 namespace ARDanceSDK
 {
     /// <summary>

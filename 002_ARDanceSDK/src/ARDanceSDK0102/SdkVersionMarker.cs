@@ -1,0 +1,6 @@
+namespace ARDanceSDK0102
+{
+    public class SdkVersionMarker
+    {
+    }
+}
