@@ -81,12 +81,12 @@ namespace ARDanceSDK
             }
             else
             {
-                dataOut[0] = (Vector3)((5 * dataIn[0] + 2 * dataIn[1] - 1 * dataIn[2]) / 6);
+                dataOut[0] = (5 * dataIn[0] + 2 * dataIn[1] - 1 * dataIn[2]) / 6;
                 for (int i = 1; i <= n - 2; i++)
                 {
-                    dataOut[i] = (Vector3)((1 * dataIn[i - 1] + 1 * dataIn[i] + 1 * dataIn[i + 1]) / 3);
+                    dataOut[i] = (1 * dataIn[i - 1] + 1 * dataIn[i] + 1 * dataIn[i + 1]) / 3;
                 }
-                dataOut[n - 1] =(Vector3)((5 * dataIn[n - 1] + 2 * dataIn[n - 2] - 1 * dataIn[n - 3]) / 6);
+                dataOut[n - 1] =(5 * dataIn[n - 1] + 2 * dataIn[n - 2] - 1 * dataIn[n - 3]) / 6;
             }
 
             return dataOut;
@@ -192,20 +192,20 @@ namespace ARDanceSDK
             }
             else
             {
-                dataOut[0] = (Vector3)((13 * dataIn[0] + 10 * dataIn[1] + 7 * dataIn[2] + 4 * dataIn[3] + 1 * dataIn[4] - 2 * dataIn[5] - 5 * dataIn[6]) / 28);
-                dataOut[1] = (Vector3)((5 * dataIn[0] + 4 * dataIn[1] + 3 * dataIn[2] + 2 * dataIn[3] + 1 * dataIn[4] - 1 * dataIn[6]) / 14);
-                dataOut[2] = (Vector3)((7 * dataIn[0] + 6 * dataIn[1] + 5 * dataIn[2] + 4 * dataIn[3] + 3 * dataIn[4] + 2 * dataIn[5] + 1 * dataIn[6]) / 28);
+                dataOut[0] = (13 * dataIn[0] + 10 * dataIn[1] + 7 * dataIn[2] + 4 * dataIn[3] + 1 * dataIn[4] - 2 * dataIn[5] - 5 * dataIn[6]) / 28;
+                dataOut[1] = (5 * dataIn[0] + 4 * dataIn[1] + 3 * dataIn[2] + 2 * dataIn[3] + 1 * dataIn[4] - 1 * dataIn[6]) / 14;
+                dataOut[2] = (7 * dataIn[0] + 6 * dataIn[1] + 5 * dataIn[2] + 4 * dataIn[3] + 3 * dataIn[4] + 2 * dataIn[5] + 1 * dataIn[6]) / 28;
                 for (i = 3; i <= n - 4; i++)
                 {
-                    dataOut[i] = (Vector3)((1 * dataIn[i - 3] + 1 * dataIn[i - 2] + 1 * dataIn[i - 1]
-                       + 1 * dataIn[i] + 1 * dataIn[i + 1] + 1 * dataIn[i + 2] + 1 * dataIn[i + 3]) / 7);
+                    dataOut[i] = (1 * dataIn[i - 3] + 1 * dataIn[i - 2] + 1 * dataIn[i - 1]
+                       + 1 * dataIn[i] + 1 * dataIn[i + 1] + 1 * dataIn[i + 2] + 1 * dataIn[i + 3]) / 7;
                 }
-                dataOut[n - 3] = (Vector3)((7 * dataIn[n - 1] + 6 * dataIn[n - 2] + 5 * dataIn[n - 3]
-                    + 4 * dataIn[n - 4] + 3 * dataIn[n - 5] + 2 * dataIn[n - 6] + 1 * dataIn[n - 7]) / 28);
-                dataOut[n - 2] = (Vector3)((5 * dataIn[n - 1] + 4 * dataIn[n - 2] + 3 * dataIn[n - 3]
-                    + 2 * dataIn[n - 4] + 1 * dataIn[n - 5] - 1 * dataIn[n - 7]) / 14);
-                dataOut[n - 1] = (Vector3)((13 * dataIn[n - 1] + 10 * dataIn[n - 2] + 7 * dataIn[n - 3] + 4 * dataIn[n - 4]
-                           + 1 * dataIn[n - 5] - 2 * dataIn[n - 6] - 5 * dataIn[n - 7]) / 28);
+                dataOut[n - 3] = (7 * dataIn[n - 1] + 6 * dataIn[n - 2] + 5 * dataIn[n - 3]
+                    + 4 * dataIn[n - 4] + 3 * dataIn[n - 5] + 2 * dataIn[n - 6] + 1 * dataIn[n - 7]) / 28;
+                dataOut[n - 2] = (5 * dataIn[n - 1] + 4 * dataIn[n - 2] + 3 * dataIn[n - 3]
+                    + 2 * dataIn[n - 4] + 1 * dataIn[n - 5] - 1 * dataIn[n - 7]) / 14;
+                dataOut[n - 1] = (13 * dataIn[n - 1] + 10 * dataIn[n - 2] + 7 * dataIn[n - 3] + 4 * dataIn[n - 4]
+                           + 1 * dataIn[n - 5] - 2 * dataIn[n - 6] - 5 * dataIn[n - 7]) / 28;
             }
 
             return dataOut;
@@ -249,19 +249,19 @@ namespace ARDanceSDK
             }
             else
             {
-                dataOut[0] = (Vector3)((31 * dataIn[0] + 9 * dataIn[1] - 3 * dataIn[2]
-                    - 5 * dataIn[3] + 3 * dataIn[4]) / 35);
-                dataOut[1] = (Vector3)((9 * dataIn[0] + 13 * dataIn[1] + 12 * dataIn[2]
-                    + 6 * dataIn[3] - 5 * dataIn[4]) / 35);
+                dataOut[0] = (31 * dataIn[0] + 9 * dataIn[1] - 3 * dataIn[2]
+                    - 5 * dataIn[3] + 3 * dataIn[4]) / 35;
+                dataOut[1] = (9 * dataIn[0] + 13 * dataIn[1] + 12 * dataIn[2]
+                    + 6 * dataIn[3] - 5 * dataIn[4]) / 35;
                 for (int i = 2; i <= n - 3; i++)
                 {
-                    dataOut[i] = (Vector3)((-3 * (dataIn[i - 2] + dataIn[i + 2]) + 12 * (dataIn[i - 1] + dataIn[i + 1])
-                        + 17 * dataIn[i]) / 35);
+                    dataOut[i] = (-3 * (dataIn[i - 2] + dataIn[i + 2]) + 12 * (dataIn[i - 1] + dataIn[i + 1])
+                        + 17 * dataIn[i]) / 35;
                 }
-                dataOut[n - 2] = (Vector3)((9 * dataIn[n - 1] + 13 * dataIn[n - 2] + 12 * dataIn[n - 3]
-                    + 6 * dataIn[n - 4] - 5 * dataIn[n - 5]) / 35);
-                dataOut[n - 1] = (Vector3)((31 * dataIn[n - 1] + 9 * dataIn[n - 2] - 3 * dataIn[n - 3]
-                    - 5 * dataIn[n - 4] + 3 * dataIn[n - 5]) / 35);
+                dataOut[n - 2] = (9 * dataIn[n - 1] + 13 * dataIn[n - 2] + 12 * dataIn[n - 3]
+                    + 6 * dataIn[n - 4] - 5 * dataIn[n - 5]) / 35;
+                dataOut[n - 1] = (31 * dataIn[n - 1] + 9 * dataIn[n - 2] - 3 * dataIn[n - 3]
+                    - 5 * dataIn[n - 4] + 3 * dataIn[n - 5]) / 35;
                 Debug.Log(dataOut[0] + "   " + dataOut[1] + "   " + dataOut[2] + "   " + dataOut[3] + "    " + dataOut[4]);
             }
 
