@@ -36,7 +36,7 @@ public class DanceTests
 
     static float Signed(float degrees) => degrees > 180 ? degrees - 360 : degrees;
 
-    static float Degrees(Vector3 a, Vector3 b) => Mathf.Acos(Mathf.Clamp(Vector3.Dot(a.normalized, b.normalized), -1, 1)) * 57.29578f;
+    static float Degrees(Vector3 a, Vector3 b) => Mathf.Acos(Mathf.Clamp(Vector3.Dot(a.normalized, b.normalized), -1, 1)) * Mathf.Rad2Deg;
 
     [Fact]
     public void SmoothingReturnsTheNewestFrameUntilFiveAreHeldThenTheFivePointValueOfTheLastFive()

@@ -315,7 +315,7 @@ namespace ARDanceSDK
 			Vector3 newDir3 = targetVec.normalized;
 			Vector3 newDir4 = second - start;
 			float angle2 = (float)(Mathf.Atan2 (newDir4.x, newDir4.z) - Mathf.PI / 2.0);
-			angle2 = 57.29578f * angle2;
+			angle2 = Mathf.Rad2Deg * angle2;
 			degreeTurning = angle2;
 
 			Quaternion dataRot4 = Quaternion.AngleAxis (angle2, Vector3.up);
@@ -330,7 +330,7 @@ namespace ARDanceSDK
 			float dirX = bodyDate [entry.jointEndIndex].x - bodyDate [entry.jointStartIndex].x;
 			float dirZ = bodyDate [entry.jointEndIndex].z - bodyDate [entry.jointStartIndex].z;
 			float degree = (float)(Mathf.Atan2 (dirX, dirZ) - Mathf.PI / 2.0);
-			degree = 57.29578f * degree + addPelvisAngles;
+			degree = Mathf.Rad2Deg * degree + addPelvisAngles;
 
 			degreeTurning = degree;
 
@@ -510,7 +510,7 @@ namespace ARDanceSDK
 
 		float GetEulerAngles (Vector3 v1, Vector3 v2)
 		{
-			return Mathf.Acos (Vector3.Dot (v1, v2)) * 57.29578f;
+			return Mathf.Acos (Vector3.Dot (v1, v2)) * Mathf.Rad2Deg;
 		}
 
 		Quaternion NewLimitRotationBone (BoneEntry entry, Quaternion rot, string AxleName, float Min,float Max)
