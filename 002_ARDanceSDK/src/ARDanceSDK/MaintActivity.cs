@@ -209,8 +209,7 @@ namespace ARDanceSDK
 				entry.originalLocalOrientation = bone.localRotation;
 
 				Transform child = bone.GetChild (0);
-				Vector3 dir = Vector3.zero;
-				dir = child.position - bone.position;
+				Vector3 dir = child.position - bone.position;
 				entry.originalWorldDirection = dir.normalized;
 				_Bone.Add (boneName, bone);
 			}
@@ -356,18 +355,13 @@ namespace ARDanceSDK
 				int _jointEndIndex = entry.jointEndIndex;
 
 
-				Vector3 startJoint = bodyDate [_startIndex];
-				Vector3 endJoint = bodyDate [_jointEndIndex];
-
-
-				Vector3 start = startJoint;
-				Vector3 end = endJoint;
+				Vector3 start = bodyDate [_startIndex];
+				Vector3 end = bodyDate [_jointEndIndex];
 
 				Quaternion targetRot3 = Quaternion.identity;
 
 				if (_startIndexSecondary >= 0) {
-					Vector3 _startJointSecondary = bodyDate [_startIndexSecondary];
-					Vector3 second = new Vector3 (_startJointSecondary.x, _startJointSecondary.y, _startJointSecondary.z);
+					Vector3 second = bodyDate [_startIndexSecondary];
 
 					targetRot3 = tripleOperation (bodyDate, start, second, end, entry, ref degreeTurning);
 
@@ -403,12 +397,8 @@ namespace ARDanceSDK
 			int numKids = bone.childCount;
 			if (numKids < 1)
 				return;
-			Transform[] i = new Transform[numKids];
-			for (int j = 0; j < numKids; j++) {
-				i [j] = bone.GetChild (j);
-				Transform t = i [j];
-				updateBones (t, bodyDate, thisWorldOrientation, degreeTurning);
-			}
+			for (int i = 0; i < numKids; i++)
+				updateBones (bone.GetChild (i), bodyDate, thisWorldOrientation, degreeTurning);
 
 		}
 
@@ -441,8 +431,7 @@ namespace ARDanceSDK
 						x=f_ZhengRotationLimite;
 					else
 						x=f_FuRotationLimite;
-					Quaternion re1 = Quaternion.Euler (ini.x + x, dir.y, dir.z);
-					return re1;
+					return Quaternion.Euler (ini.x + x, dir.y, dir.z);
 				}
 			
 			break;
@@ -459,9 +448,7 @@ namespace ARDanceSDK
 						y=f_ZhengRotationLimite;
 					else
 						y=f_FuRotationLimite;
-					Quaternion re2 = Quaternion.Euler (dir.x, ini.y + y, dir.z);
-
-					return re2;
+					return Quaternion.Euler (dir.x, ini.y + y, dir.z);
 				}
 
 			break;
@@ -478,8 +465,7 @@ namespace ARDanceSDK
 						z=f_ZhengRotationLimite;
 					else
 						z=f_FuRotationLimite;
-					Quaternion re3 = Quaternion.Euler (dir.x, dir.y, ini.z + z);
-					return re3;
+					return Quaternion.Euler (dir.x, dir.y, ini.z + z);
 				}
 
 			break;
@@ -529,8 +515,7 @@ namespace ARDanceSDK
 				float x = rot.eulerAngles.x - entry.originalLocalOrientation.eulerAngles.x;
 				x=ClampAngle(x,Min,Max);
 
-				Quaternion re1 = Quaternion.Euler (ini.x+x, dir.y, dir.z);
-				return re1;
+				return Quaternion.Euler (ini.x+x, dir.y, dir.z);
 			case "Y":
 				float y = rot.eulerAngles.y - entry.originalLocalOrientation.eulerAngles.y;
 				if (CheckAngle (y) < Max && CheckAngle (y) > Min) {
@@ -541,9 +526,7 @@ namespace ARDanceSDK
 					else
 					y=Max;
 
-					Quaternion re2 = Quaternion.Euler (dir.x, ini.y + y, dir.z);
-					
-					return re2;
+					return Quaternion.Euler (dir.x, ini.y + y, dir.z);
 
 				}
 				break;
@@ -558,8 +541,7 @@ namespace ARDanceSDK
 					else if(CheckAngle(z)>Max)
 					z=CheckAngle(Max);
 
-					Quaternion re3 = Quaternion.Euler (dir.x, dir.y, ini.z + z);
-					return re3;
+					return Quaternion.Euler (dir.x, dir.y, ini.z + z);
 				}
 				break;
 			default:
